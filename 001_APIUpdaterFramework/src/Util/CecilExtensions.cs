@@ -229,8 +229,8 @@ namespace APIUpdater.Framework.Util {
 			var result = new MemberReferenceSpec (
 				declaringType: self.DeclaringType.AsReferenceSpec (),
 				memberName: memberName,
-				returnType: self.ReturnType.AsReferenceSpec (),
-				enforceAssemblyName: true, parameters: self.Parameters.AsEnumerable ().Select (p => "[*] " + p.ParameterType.FullName).ToArray ()
+				elementType: self.ReturnType.AsReferenceSpec (),
+				isMethod: true, paramTypes: self.Parameters.AsEnumerable ().Select (p => "[*] " + p.ParameterType.FullName).ToArray ()
 				);
 
 			if (self.HasGenericParameters)
@@ -288,8 +288,8 @@ namespace APIUpdater.Framework.Util {
 			return new MemberReferenceSpec (
 				declaringType: self.DeclaringType.AsReferenceSpec (),
 				memberName: self.Name,
-				returnType: self.FieldType.AsReferenceSpec (),
-				enforceAssemblyName: false, parameters: new string[0]
+				elementType: self.FieldType.AsReferenceSpec (),
+				isMethod: false, paramTypes: new string[0]
 			);
 		}
 
@@ -297,8 +297,8 @@ namespace APIUpdater.Framework.Util {
 			return new MemberReferenceSpec (
 				declaringType: self.DeclaringType.AsReferenceSpec (),
 				memberName: self.Name,
-				returnType: self.PropertyType.AsReferenceSpec (),
-				enforceAssemblyName: false, parameters: new string[0]
+				elementType: self.PropertyType.AsReferenceSpec (),
+				isMethod: false, paramTypes: new string[0]
 			);
 		}
 
