@@ -55,38 +55,4 @@ namespace Unity.IL2CPP.Common
             get { return System.IO.Path.GetTempPath().ToNPath(); }
         }
     }
-
-    public static class MonoInstall
-    {
-        public static MonoInstallationBase TwoSix
-        {
-            get { return new MonoInstallationOld(); }
-        }
-
-        public static MonoInstallationBase BleedingEdge
-        {
-            get { return new MonoInstallationNew(); }
-        }
-
-        /// <summary>
-        /// The platform's separator between the folders of a path list.
-        /// </summary>
-        public static string MonoPathSeparator
-        {
-            get { return System.IO.Path.PathSeparator.ToString(); }
-        }
-    }
-
-    public static class EnumerableExtensions
-    {
-        public static string AggregateWithComma(this System.Collections.Generic.IEnumerable<string> items)
-        {
-            return items.AggregateWith(", ");
-        }
-
-        public static string AggregateWith(this System.Collections.Generic.IEnumerable<string> items, string separator)
-        {
-            return string.Join(separator, items);
-        }
-    }
 }

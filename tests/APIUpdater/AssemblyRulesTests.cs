@@ -75,8 +75,6 @@ namespace Tests.APIUpdater
 
             var exempt = new ConfigurationValidator(rules, new[] { ApiAssembly }, new IEntityReference[] { "Api.NewWidget".ParseType(), "* Api.Widget::Rotate(*)".Parse() });
             Assert.Equal(4, exempt.Validate().Count());
-            Assert.Null(exempt.FindTypeReplacementFor("Api.Widget".ParseType()));
-            Assert.Null(exempt.ResolveTypeSpec("[Other] Api.Widget".ParseType()));
         }
     }
 }

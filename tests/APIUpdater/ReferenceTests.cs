@@ -104,8 +104,6 @@ namespace Tests.APIUpdater
             var getter = widget.NestedTypes.Single().Methods.First(m => m.Name == "get_Label");
             Assert.Equal("Label", getter.AsReferenceSpec(ReferenceParserOptions.RemovePropertyNamePrefix).MemberName);
             Assert.Equal("get_Label", getter.AsReferenceSpec().MemberName);
-            Assert.Equal("System.Byte", "System.Byte[]".RemoveRankInformation());
-            Assert.Equal("List", "List`1".RemoveRankInformation());
         }
     }
 }

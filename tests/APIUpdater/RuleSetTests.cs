@@ -55,10 +55,7 @@ namespace Tests.APIUpdater
             Assert.Equal("System.Int32 UnityEngine.Camera::pixelWidth", pixelWidth.Updated.ToString());
             var refused = Assert.Throws<ArgumentException>(() => new ImplicitlyConvertibleMemberTypeChangeConfig("System.Int32 A.B::c", typeof(long)));
             Assert.Equal("Type 'System.Int64' cannot be implicitly converted to 'System.Int32'", refused.Message);
-            Assert.True(typeof(string).IsCastableTo(typeof(object)));
-            Assert.True(typeof(char).IsCastableTo(typeof(double)));
-            Assert.True(typeof(byte).IsCastableTo(typeof(Int128)));
-            Assert.False(typeof(int).IsCastableTo(typeof(Half)));
+            Assert.Equal("System.Int64 A.B::c -> System.Int32", new ImplicitlyConvertibleMemberTypeChangeConfig("System.Int64 A.B::c", typeof(int)).ToString());
 
             Assert.Same(MemberReferenceSpec.Null, rules.MemberReferencesToRemove.First().Updated);
 

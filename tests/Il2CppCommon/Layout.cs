@@ -43,6 +43,7 @@ namespace Tests.Il2CppCommon
             Files(Dependencies, "MonoBleedingEdge/monodistribution/bin/cli", "Mono/monodistribution/bin/cli",
                 "NetStandard/builds/ref/2.0/netstandard.dll", "UnitTest++/UnitTest++.h");
             Files(BareIl2CppRoot, "LinkerDescriptors/mscorlib45.xml");
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Base, true);
             Environment.SetEnvironmentVariable("IL2CPP_UNITY_ROOT", null);
             Environment.SetEnvironmentVariable("IL2CPP_ROOT", Il2CppRoot);
         }
