@@ -20,19 +20,18 @@ namespace UnityEngine
         /// Copies a game object with its components; the copy stands at the given position with
         /// the original's scale.
         /// </summary>
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
-            var source = original as GameObject ?? (original as Component).gameObject;
-            var copy = new GameObject(source.name + "(Clone)") { layer = source.layer };
+            var copy = new GameObject(original.name + "(Clone)") { layer = original.layer };
             copy.transform.position = position;
-            copy.transform.localScale = source.transform.localScale;
-            foreach (var component in source.components.Where(c => !(c is Transform)))
+            copy.transform.localScale = original.transform.localScale;
+            foreach (var component in original.components.Where(c => !(c is Transform)))
             {
                 var clone = (Component)component.MemberwiseClone();
                 clone.gameObject = copy;
                 copy.Add(clone);
             }
-            return original is GameObject ? copy as T : copy.components.First(c => c.GetType() == original.GetType()) as T;
+            return copy;
         }
     }
 

@@ -66,12 +66,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random _random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            _random = new System.Random(seed);
-        }
+        private static readonly System.Random _random = new System.Random();
 
         public static float Range(float min, float max)
         {
