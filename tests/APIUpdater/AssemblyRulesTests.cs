@@ -2,6 +2,7 @@ using System.Linq;
 using APIUpdater.Framework.Configuration;
 using APIUpdater.Framework.Configuration.Validator;
 using APIUpdater.Framework.Util;
+using Mono.Cecil;
 using Xunit;
 
 namespace Tests.APIUpdater
@@ -29,6 +30,10 @@ namespace Tests.APIUpdater
             Assert.Equal(("Api.Legacy.Gadget -> Api", false), (moves[0].ToString(), moves[0].IsInDifferentAssembly));
             Assert.Equal(("Gizmo -> Api", "UnityEngine.TestApi"), (moves[1].ToString(), moves[1].NewAssemblyName));
             Assert.Equal(8, rules.All.Count());
+
+            using (var framework = AssemblyDefinition.ReadAssembly(typeof(MemberReferenceSpec).Assembly.Location))
+                Assert.Empty(new ObsoleteAttributeBasedConfigurationFactory(framework).Configuration.All);
+            Assert.Equal(8, new ObsoleteAttributeBasedConfigurationFactory(ApiAssembly).Configuration.All.Count());
         }
 
         [Fact]
@@ -60,7 +65,9 @@ namespace Tests.APIUpdater
                 new TypeReferenceUpdateConfig("Api.NewWidget", "Api.HiddenWidget"),
                 new MemberReferenceReplacementConfig("* Api.Widget::size", "* Api.Widget::hidden"),
                 new MemberReferenceReplacementConfig("* Api.Widget::Rotate(System.Int32)", "* Api.Widget::Spin(System.Int32)"),
-                new MemberReferenceReplacementConfig("* Api.Widget::Rotate(System.Int32)", "* Api.Widget::Gone(System.Int32)"));
+                new MemberReferenceReplacementConfig("* Api.Widget::Rotate(System.Int32)", "* Api.Widget::Gone(System.Int32)"),
+                new MemberReferenceReplacementConfig("* Api.Widget::Title", "* Api.Widget::Size"),
+                new MemberReferenceReplacementConfig("* Api.Widget::LoadImage(System.Byte[])", "* Api.Widget::Make()"));
             var messages = new ConfigurationValidator(rules, new[] { ApiAssembly }).Validate().ToArray();
             Assert.Equal(new[]
             {
@@ -69,12 +76,16 @@ namespace Tests.APIUpdater
                 "[TYPE MISMATCH] Target type (Api.HiddenWidget) is less accessibly than source (Api.NewWidget) | Configuration = Api.NewWidget -> Api.HiddenWidget",
                 "Target of update (field Widget.hidden) is less accessible than original (System.Int32 Api.Widget.size).",
                 "Target of update not found: Widget.Gone (config: * Api.Widget::Rotate(System.Int32) -> * Api.Widget::Gone(System.Int32))",
+                "Signature of target method (Api.Widget Api.Widget::Make()) differs from original method signature (System.Boolean Api.Widget::LoadImage(System.Byte[])).",
                 "Transitive configuration found:\nApi.OldWidget -> Api.NewWidget -> Api.HiddenWidget (TypeReferenceUpdateConfig, TypeReferenceUpdateConfig)"
                     + "\n\tConfig 1: Api.OldWidget -> Api.NewWidget\n\tConfig 2: Api.NewWidget -> Api.HiddenWidget",
             }, messages);
 
             var exempt = new ConfigurationValidator(rules, new[] { ApiAssembly }, new IEntityReference[] { "Api.NewWidget".ParseType(), "* Api.Widget::Rotate(*)".Parse() });
-            Assert.Equal(4, exempt.Validate().Count());
+            Assert.Equal(5, exempt.Validate().Count());
+
+            var reversed = new ConfigurationProvider(rules.TypesToReplace.Skip(1).Reverse().ToArray());
+            Assert.Contains("Transitive configuration found:\nApi.OldWidget -> Api.NewWidget -> Api.HiddenWidget", new ConfigurationValidator(reversed, new[] { ApiAssembly }).Validate().Last());
         }
     }
 }

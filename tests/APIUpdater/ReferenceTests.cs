@@ -80,8 +80,10 @@ namespace Tests.APIUpdater
             Assert.True("* A.B::*(*)".Parse().Matches("System.Int32 A.B::Any(System.String)".Parse()));
             Assert.False("System.Int32 A.B::M".Parse().Matches("System.Single A.B::M".Parse()));
             Assert.True("T A.B::M<T>(T)".Parse().Matches("U A.B::M<U>(U)".Parse()));
+            Assert.False("T A.B::M<T>(System.Int32)".Parse().Matches("U A.B::M<U>(System.String)".Parse()));
             Assert.False(((IEntityReference)MemberReferenceSpec.Null).Matches(MemberReferenceSpec.Null));
             Assert.Equal("* A.B::M(X,Y)".Parse(), "* A.B::M(Y,X)".Parse());
+            Assert.Contains("* A.B::M(Y,X)".Parse(), new System.Collections.Generic.HashSet<MemberReferenceSpec> { "* A.B::M(X,Y)".Parse() });
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace Tests.APIUpdater
             var rules = DefaultConfiguration.Provider;
             var getter = rules.PropertiesToReplace.Single(p => p.Source.ToString() == "* UnityEngine.Component::rigidbody");
             var getComponent = (MemberReferenceSpec)getter.Updated;
-            Assert.Equal(("Rigidbody", "UnityEngine.Component::GetComponent", "T"), (getter.PropertyType, getComponent.ToString().Substring(2), getComponent.GenericArguments.Single()));
+            Assert.Equal(("Rigidbody", "UnityEngine.Component::GetComponent", "Rigidbody"), (getter.PropertyType, getComponent.ToString().Substring(2), getComponent.GenericArguments.Single()));
 
             Assert.Equal(0, rules.MethodRetargets.Single().ArgumentToReplace);
             var retarget = new MethodRetargetConfig("* A.Clip::Sample(B.Target, System.Single)", "* B.Target::Sample(A.Clip, System.Single)");
@@ -130,6 +130,7 @@ namespace Tests.APIUpdater
             Assert.Equal("B.Outer", new NamespaceChangeMixin("Outer", moves).Replacement);
             Assert.Null(new NamespaceChangeMixin("X.Outer", moves).Config);
             Assert.Null(new NamespaceChangeMixin("A.Unrelated", moves).Config);
+            Assert.Null(new NamespaceChangeMixin("A.Outer.Inner", new[] { new MoveToNamespaceConfig("A.Sub.Outer", "B") }).Config);
         }
     }
 }

@@ -92,15 +92,24 @@ namespace Tests.APIUpdater
 
             var rules = new ConfigurationProvider();
             var updater = new Updater(rules);
-            var files = new[] { SourceFile.For(withBom), SourceFile.For(plain) };
-            var updated = updater.Update(files, new UpdaterParameters(new[] { "DEBUG" }, new string[0])).ToArray();
-            Assert.Equal(APIUpdaterType.Scripts, rules.Target);
-            Assert.Equal((3, 3), (updater.Rounds, updater.RequiredPasses));
-            Assert.Equal(files, updated);
-            Assert.Equal("var w = new NewWidget();", files[0].Contents);
+            var cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                var files = new[] { SourceFile.For(withBom), SourceFile.For("Plain.cs") };
+                var updated = updater.Update(files, new UpdaterParameters(new[] { "DEBUG" }, new string[0])).ToArray();
+                Assert.Equal(APIUpdaterType.Scripts, rules.Target);
+                Assert.Equal((3, 3), (updater.Rounds, updater.RequiredPasses));
+                Assert.Equal(files, updated);
+                Assert.Equal("var w = new NewWidget();", files[0].Contents);
 
-            foreach (var file in updated)
-                file.Write();
+                foreach (var file in updated)
+                    file.Write();
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
             Assert.True(SourceFile.HasBOM(withBom));
             Assert.False(SourceFile.HasBOM(plain));
             Assert.Equal("NewWidget w;", File.ReadAllText(plain));

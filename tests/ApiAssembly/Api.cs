@@ -22,6 +22,7 @@ namespace Api
         public int Size;
         public void Spin(int times) { }
         public void Wobble() { }
+        int Secret { get { return 0; } }
     }
 
     public class NewWidget

@@ -189,8 +189,10 @@ namespace APIUpdater.Framework.Configuration
             if (!lhs.IsMethod || !rhs.IsMethod) return false;
             if (!lhs.HasGenericArguments || !rhs.HasGenericArguments) return false;
 
-            // Both names absent from the generic arguments give -1 == -1, which counts as a match.
-            return lhs.GenericArguments.IndexOf(current) == rhs.GenericArguments.IndexOf(s);
+            // Both names must be generic parameters at the same index; names absent from the
+            // generic arguments are left to the type comparison.
+            var leftIndex = lhs.GenericArguments.IndexOf(current);
+            return leftIndex != -1 && leftIndex == rhs.GenericArguments.IndexOf(s);
         }
 
 		protected bool Equals(MemberReferenceSpec other)
@@ -217,9 +219,8 @@ namespace APIUpdater.Framework.Configuration
 
 				hashCode = (hashCode*397) ^ (MemberName == null ? 0 : MemberName.GetHashCode());
         hashCode = (hashCode * 397) ^ (ElementType == null ? 0 : ElementType.GetHashCode());
-        // Hashes the parameter sequence by reference, so two equal specs holding different
-        // sequences can hash differently.
-        hashCode = (hashCode * 397) ^ (ParameterTypes ==  null ? 0 : ParameterTypes.GetHashCode());
+        // Hashes the parameter types as a set, as Equals compares them.
+        hashCode = (hashCode * 397) ^ (ParameterTypes ==  null ? 0 : ParameterTypes.Distinct().Aggregate(0, (hash, type) => hash ^ (type == null ? 0 : type.GetHashCode())));
 
 				return hashCode;
 			}

@@ -41,8 +41,8 @@ namespace APIUpdater.Framework.Configuration
 				// "Outer" gives 1, the length of "A".
 				partialNamesLength -= (nameParts [i].Length + 1);
 				// The part at index 0 matches on name alone; other parts need the config's
-				// namespace to agree with the leading prefix.
-				config = configs.FirstOrDefault (u => (u.Source.EntityName == nameParts [i]) && (i== 0 || string.Compare(u.Source.Namespace ?? string.Empty, 0, partialNames, 0, partialNamesLength) == 0));
+				// namespace to equal the leading prefix.
+				config = configs.FirstOrDefault (u => (u.Source.EntityName == nameParts [i]) && (i== 0 || (u.Source.Namespace ?? string.Empty) == partialNames.Substring(0, partialNamesLength)));
 				// Set before the loop test, so when nothing matches it ends at 0 and Config is
 				// null.
 				matchedPartNameIndex = i;

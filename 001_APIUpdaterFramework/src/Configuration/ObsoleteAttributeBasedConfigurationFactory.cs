@@ -28,7 +28,7 @@ namespace APIUpdater.Framework.Configuration
 			// assembly, replaces it for all instances.
 			if (containerAssemblyPath == pathToAssemblyWithAttr) return;
 			
-			var resolver = new DefaultAssemblyResolver();
+			using var resolver = new DefaultAssemblyResolver();
 			// Dependencies are looked up next to the library itself and next to each reference, so
 			// base types in other assemblies can be resolved later when declaring types are
 			// searched.
@@ -39,7 +39,7 @@ namespace APIUpdater.Framework.Configuration
 			}
 			
 			ReaderParameters parameters = new ReaderParameters() { AssemblyResolver = resolver };
-			var assembly = AssemblyDefinition.ReadAssembly(pathToAssemblyWithAttr, parameters);
+			using var assembly = AssemblyDefinition.ReadAssembly(pathToAssemblyWithAttr, parameters);
 			CollectConfigurationFrom(assembly);
 			// The path is recorded only after collection succeeds, so a read that throws does not
 			// mark this path as cached.
@@ -47,10 +47,14 @@ namespace APIUpdater.Framework.Configuration
 		}
 		
 		/// <summary>
-		/// This constructor never sets the cached path, so a later path-based constructor always
-		/// reads again.
+		/// This constructor clears the cached path, so a later path-based constructor always reads
+		/// again.
 		/// </summary>
-		public ObsoleteAttributeBasedConfigurationFactory(AssemblyDefinition assembly) => CollectConfigurationFrom(assembly);
+		public ObsoleteAttributeBasedConfigurationFactory(AssemblyDefinition assembly)
+		{
+			containerAssemblyPath = null;
+			CollectConfigurationFrom(assembly);
+		}
 		
 		[Conditional("DEBUG")]
 		void ReportSourcePathsInDebugMode(ReaderParameters parameters, string assemblyPath)

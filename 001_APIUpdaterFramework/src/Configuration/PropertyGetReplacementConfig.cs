@@ -12,12 +12,12 @@ namespace APIUpdater.Framework.Configuration
 		public string PropertyType { get => propertyType; private set => propertyType = value; }
 		
 		/// <summary>
-		/// The replacement is a generic GetComponent call with argument T on the same declaring
-		/// type, typed as the source element type and taking no parameters.
+		/// The replacement is a generic GetComponent call with the property type as its argument on
+		/// the same declaring type, typed as the source element type and taking no parameters.
 		/// </summary>
 		public override IEntityReference Updated { get {
 			var replace = new MemberReferenceSpec(Source.DeclaringType, "GetComponent", Source.ElementType, false, new string[0]);
-			replace.GenericArguments = new [] { "T" };
+			replace.GenericArguments = new [] { PropertyType };
 			return replace;
 		} }
 		

@@ -26,9 +26,9 @@ namespace APIUpdater.Framework.Core
         /// <param name="file">File.</param>
         public static SourceFile For(string file)
         {
-            // Files are decoded with the system default code page, but a BOM at the start of the
-            // file still overrides that choice.
-            using (var sr = new StreamReader(file, System.Text.Encoding.Default))
+            // Files are decoded as UTF-8, as Write encodes them, but a BOM at the start of the file
+            // still overrides that choice.
+            using (var sr = new StreamReader(file, System.Text.Encoding.UTF8))
             {
                 var content = sr.ReadToEnd();
                 return new SourceFile()
@@ -46,7 +46,7 @@ namespace APIUpdater.Framework.Core
         public void Write(string outputPath = "")
         {
             var finalPath = Path.Combine(outputPath, this.FileName);
-            Directory.CreateDirectory(Path.GetDirectoryName(finalPath));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(finalPath)));
             // The BOM is probed on FileName, not finalPath, so that file must still exist at its
             // original path. A file with a BOM is written back with one.
             File.WriteAllText(finalPath, Contents, new UTF8Encoding(HasBOM(FileName)));

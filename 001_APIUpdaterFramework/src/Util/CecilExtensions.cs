@@ -252,18 +252,16 @@ namespace APIUpdater.Framework.Util {
 				className: arrayType == null ? typeName : arrayType.ElementType.Name
 			);
 
-			// assemble the declaring type hierarchy
-			while (self.DeclaringType != null) {
-				self = self.DeclaringType;
-				result.DeclaringType = new TypeReferenceSpec (
+			// assemble the declaring type hierarchy, each level nested in the next
+			var nested = result;
+			for (var declaring = self.DeclaringType; declaring != null; declaring = declaring.DeclaringType) {
+				nested = nested.DeclaringType = new TypeReferenceSpec (
 					assemblyName: null,
-					@namespace: self.Namespace,
-					className: self.Name
+					@namespace: declaring.Namespace,
+					className: declaring.Name
 				);
 			}
 
-			// Generic arguments are taken from the outermost type reached by the loop above, not
-			// from the original type.
 			result.GenericArguments = GenericArgumentsFor (self);
 			result.IsArray = arrayType != null;
 			

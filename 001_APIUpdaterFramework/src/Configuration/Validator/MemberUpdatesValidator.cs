@@ -102,7 +102,7 @@ namespace APIUpdater.Framework.Configuration.Validator
 
 				var memberAsField = this.ResolveMember<FieldDefinition>(config.Source);
 
-				if (memberAsField.IsPublic && !targetAsField.IsPublic)
+				if (memberAsField != null && memberAsField.IsPublic && !targetAsField.IsPublic)
 					invalidEntries.Add(
 						string.Format("Target of update (field {0}) is less accessible than original ({1}).",
 						              FullTargetMemberNameFor(config), ((MemberReference)memberAsField).FullName.Replace("::", ".")));
@@ -210,11 +210,12 @@ namespace APIUpdater.Framework.Configuration.Validator
 			for (var i = 0; i < providerMethod.Parameters.Count; i++)
 			{
 				// Each source parameter type is mapped to its updated type before its full name is
-				// compared with the target parameter at the same index.
+				// compared with the target parameter at the same index; a target with fewer
+				// parameters differs.
 				var updatedProviderType =
 					_context.TypeFor(providerMethod.Parameters[i].ParameterType);
 
-				if (updatedProviderType.FullName != candidateMethod.Parameters[i].ParameterType.FullName)
+				if (i >= candidateMethod.Parameters.Count || updatedProviderType.FullName != candidateMethod.Parameters[i].ParameterType.FullName)
 				{
 					invalidEntries.Add(
 						string.Format("Signature of target method ({0}) differs from original method signature ({1}).",

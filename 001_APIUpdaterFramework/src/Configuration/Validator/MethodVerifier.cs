@@ -49,7 +49,7 @@ namespace APIUpdater.Framework.Configuration.Validator
             // the member the target would need, without changing the source definition.
             var sourceClone = sourceMember.Clone();
             sourceClone.DeclaringType = targetType;
-            var signature = sourceClone.ReturnType.FullName + " " + targetType.FullName + "::" + sourceClone.Name +
+            var signature = updatedElementType.FullName + " " + targetType.FullName + "::" + sourceClone.Name +
                             GenericParameterListFor(sourceMember);
             return "[MISSING MEMBER] " + signature + ParameterListFor(sourceMember, sourceClone);
         }

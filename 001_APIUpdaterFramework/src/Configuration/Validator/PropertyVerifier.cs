@@ -38,9 +38,9 @@ namespace APIUpdater.Framework.Configuration.Validator
 
         public override IEnumerable<PropertyDefinition> RelevantMembersFor(TypeDefinition type)
         {
-            // A property is relevant when at least one of its accessors is public or absent.
-            // Special-name properties are skipped.
-            return type.Properties.Where(p => (IsPublicOrNull(p.GetMethod) || IsPublicOrNull(p.SetMethod)) &&
+            // A property is relevant when at least one of its accessors is public. Special-name
+            // properties are skipped.
+            return type.Properties.Where(p => (IsPublic(p.GetMethod) || IsPublic(p.SetMethod)) &&
                                               !p.IsSpecialName && !p.IsRuntimeSpecialName);
         }
 
@@ -49,9 +49,9 @@ namespace APIUpdater.Framework.Configuration.Validator
             return element.AsReferenceSpec();
         }
 
-        private bool IsPublicOrNull(MethodDefinition method)
+        private bool IsPublic(MethodDefinition method)
         {
-            return method == null || method.IsPublic;
+            return method != null && method.IsPublic;
         }
 
         private string VerifyAccessor(

@@ -24,8 +24,8 @@ namespace APIUpdater.Framework.Configuration.Validator
         private void EnsureNoTransitiveUpdatesFound(IConfigurationProvider config)
         {
             var all = config.All.ToArray();
-            // Each unordered pair is visited once, and every pair is checked only in the direction
-            // all[i] -> all[j].
+            // Each unordered pair is visited once, and entries of the same kind are checked in
+            // both directions.
             for (var i = 0; i < all.Length; i++)
                 for (var j = i + 1; j < all.Length; j++)
                 {
@@ -39,6 +39,8 @@ namespace APIUpdater.Framework.Configuration.Validator
 						// because it is expected to be re-applied in a later pass.
 						if (!all[i].ForceUpdateRound && all[i].Updated.Matches(all[j].UntypedSource))
 							ReportTransitiveUpdateDetected(all[i], all[j]);
+						if (!all[j].ForceUpdateRound && all[j].Updated.Matches(all[i].UntypedSource))
+							ReportTransitiveUpdateDetected(all[j], all[i]);
 					}
 					else
 					{
