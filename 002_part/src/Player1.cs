@@ -64,15 +64,14 @@ public class Player1 : MonoBehaviour {
         mySpriteRenderer = GetComponent<SpriteRenderer>();
         animator = gameObject.GetComponent<Animator>();
         rigidbody2d = GetComponent<Rigidbody2D>();
+        // The player starts facing left; after that the movement keys turn it on the ground.
+        transform.localScale = new Vector2(-1.4f, 1.4f);
     }
 
     // Update is called once per frame
     void Update() {
 
 
-        // Scale is forced back to facing left every frame before input is read, so a facing set
-        // last frame never persists.
-        transform.localScale = new Vector2(-1.4f, 1.4f);
         if (Input.GetKeyDown(KeyCode.Space) && grounded) {
             // The impulse is applied once per key press, and only while a ground probe confirms
             // footing.
@@ -89,9 +88,9 @@ public class Player1 : MonoBehaviour {
             // While falling, extra gravity scaled by fallMultiplayer minus 1 is added, so a
             // multiplier of 1 adds nothing.
             rigidbody2d.AddForce(Vector2.up * Physics2D.gravity.y * (fallMultiplayer - 1) * Time.deltaTime);
-        } else if (rigidbody2d.velocity.y > 0 && Input.GetButton("Jump")) {
-            // Holding the "Jump" button while rising adds gravity scaled by lowJumpMultiplayer
-            // minus 1.
+        } else if (rigidbody2d.velocity.y > 0 && !Input.GetButton("Jump")) {
+            // Releasing the "Jump" button while rising adds gravity scaled by lowJumpMultiplayer
+            // minus 1, so a short press gives a lower jump.
             rigidbody2d.AddForce(Vector2.up * Physics2D.gravity.y * (lowJumpMultiplayer - 1) * Time.deltaTime);
         }
 

@@ -64,15 +64,14 @@ public class Player2 : MonoBehaviour {
         mySpriteRenderer = GetComponent<SpriteRenderer>();
         animator = gameObject.GetComponent<Animator>();
         rigidbody2d = GetComponent<Rigidbody2D>();
+        // The player starts facing left; after that the movement keys turn it on the ground.
+        transform.localScale = new Vector2(-1.4f, 1.4f);
     }
 
     // Update is called once per frame
     void Update() {
 
 
-        // Scale is forced back to facing left every frame before input is read, so a facing set
-        // last frame never persists.
-        transform.localScale = new Vector2(-1.4f, 1.4f);
         if (Input.GetKeyDown(KeyCode.Insert) && grounded) {
             // The impulse is applied once per press of Insert, and only while grounded.
             rigidbody2d.AddForce(6f * Vector2.up, ForceMode2D.Impulse);
@@ -87,8 +86,8 @@ public class Player2 : MonoBehaviour {
         if (rigidbody2d.velocity.y < 0) {
             // While falling, extra gravity scaled by fallMultiplayer minus 1 is added.
             rigidbody2d.AddForce(Vector2.up * Physics2D.gravity.y * (fallMultiplayer - 1) * Time.deltaTime);
-        } else if (rigidbody2d.velocity.y > 0 && Input.GetButton("Jump")) {
-            // This checks the shared "Jump" button rather than this player's Insert key.
+        } else if (rigidbody2d.velocity.y > 0 && !Input.GetKey(KeyCode.Insert)) {
+            // Releasing Insert while rising adds gravity scaled by lowJumpMultiplayer minus 1.
             rigidbody2d.AddForce(Vector2.up * Physics2D.gravity.y * (lowJumpMultiplayer - 1) * Time.deltaTime);
         }
 

@@ -1,5 +1,7 @@
 using UnityEngine;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 
 public class spawnPlatforms : MonoBehaviour
 {
@@ -108,16 +110,15 @@ public class spawnPlatforms : MonoBehaviour
 
             float randomScaleX = Random.Range(0.6f, 1f);
             float randomScaleY = Random.Range(0.8f, 1f);
-            // Scaling the prefab itself means every copy inherits it, and the prefab keeps the
-            // last random size.
-            platform.transform.localScale = new Vector3(randomScaleX, randomScaleY, 0);
-
-            Instantiate(platform, v, Quaternion.identity);
+            // Each copy gets its own random size, and the prefab keeps its own.
+            Instantiate(platform, v, Quaternion.identity).transform.localScale = new Vector3(randomScaleX, randomScaleY, 0);
         }
     }
 
     private void OnDrawGizmos() {
-        // Handles comes from UnityEditor, so this script compiles only in the editor.
+#if UNITY_EDITOR
+        // Handles comes from UnityEditor, so the path is drawn only in the editor.
         Handles.DrawPolyLine(debugPoints);
+#endif
     }
 }

@@ -30,7 +30,7 @@ namespace Tests.Platformer
             behaviour.ground = (LayerMask)(1 << Ground);
             behaviour.OtherCaveLight = light;
             behaviour.fallMultiplayer = 1f;
-            behaviour.lowJumpMultiplayer = 1f;
+            behaviour.lowJumpMultiplayer = 2f;
             behaviour.bottomPosLeft = Probe(player, -0.5f, -0.6f);
             behaviour.bottomPosRight = Probe(player, 0.5f, -0.6f);
             behaviour.groundPosLeft = Probe(player, -0.5f, -0.8f);
@@ -76,12 +76,16 @@ namespace Tests.Platformer
 
             Tap(jump);
             Assert.Equal(6, body.velocity.y, 5);
+            Assert.Equal(1.4f, player.transform.localScale.x);
             Assert.True(animator.GetBool("PlayJump"));
             EngineLoop.Step(Frame);
             Assert.False(animator.GetBool("PlayJump"));
             var rising = body.velocity.y;
             Tap(jump);
             Assert.Equal(rising + Physics2D.gravity.y * Frame, body.velocity.y, 4);
+            rising = body.velocity.y;
+            EngineLoop.Step(Frame);
+            Assert.Equal(rising + Physics2D.gravity.y * (Frame + Frame * Frame), body.velocity.y, 4);
             Tap(left);
             Assert.Equal(-4 * Frame, body.velocity.x, 5);
             Assert.Equal(!flipXFacingLeft, sprite.flipX);

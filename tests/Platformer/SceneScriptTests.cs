@@ -35,12 +35,12 @@ namespace Tests.Platformer
 
         class Placed : MonoBehaviour
         {
-            public static readonly List<Vector3> Positions = new List<Vector3>();
+            public static readonly List<Transform> Copies = new List<Transform>();
 
             void Awake()
             {
                 if (gameObject.name.EndsWith("(Clone)"))
-                    Positions.Add(transform.position);
+                    Copies.Add(transform);
             }
         }
 
@@ -48,7 +48,7 @@ namespace Tests.Platformer
         public void SpawnerPlacesPlatformsAlongTheDrawnPath()
         {
             EngineLoop.Reset();
-            Placed.Positions.Clear();
+            Placed.Copies.Clear();
             var spawner = new GameObject("spawner").AddComponent<spawnPlatforms>();
             spawner.leftAncor = new GameObject("left");
             spawner.leftAncor.transform.position = new Vector3(-2, 1, 0);
@@ -59,14 +59,14 @@ namespace Tests.Platformer
             EngineLoop.Step(0.02f);
 
             var path = UnityEditor.Handles.lastPolyLine;
-            Assert.Equal(100, Placed.Positions.Count);
-            Assert.Equal(path.Select(p => (p.x, p.y)), Placed.Positions.Select(p => (p.x, p.y)));
+            Assert.Equal(100, Placed.Copies.Count);
+            Assert.Equal(path.Select(p => (p.x, p.y)), Placed.Copies.Select(p => (p.position.x, p.position.y)));
             Assert.Equal((-2f, 1f), (path[0].x, path[0].y));
             // The anchor nearer the spawner (the left one, at y 1) counts as highest at first.
             Assert.InRange(path[1].y, 2.2f, 2.8f);
             Assert.All(path.Skip(1), point => Assert.InRange(point.x, -5f, 5f));
             Assert.All(path.Skip(1).Zip(path.Skip(2)), pair => Assert.InRange(pair.Second.y - pair.First.y, 1.2f, 1.8f));
-            Assert.InRange(spawner.platform.transform.localScale.x, 0.6f, 1f);
+            Assert.All(Placed.Copies, copy => Assert.InRange(copy.localScale.x, 0.6f, 1f));
         }
 
         [Fact]
