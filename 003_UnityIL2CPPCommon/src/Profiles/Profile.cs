@@ -171,9 +171,9 @@ namespace Unity.IL2CPP.Common.Profiles
                 // A profile that is both kinds goes into both maps. Two profiles whose names match
                 // ignoring case make Add throw.
                 if (profile is RuntimeProfile)
-                    _allRuntimeProfiles.Add((profile).Name.ToLower(), (RuntimeProfile)profile);
+                    _allRuntimeProfiles.Add(profile.Name.ToLower(), (RuntimeProfile)profile);
                 if (profile is CompileTimeProfile)
-                    _allCompileTimeProfiles.Add((profile).Name.ToLower(), (CompileTimeProfile)profile);
+                    _allCompileTimeProfiles.Add(profile.Name.ToLower(), (CompileTimeProfile)profile);
             }
         }
     }
