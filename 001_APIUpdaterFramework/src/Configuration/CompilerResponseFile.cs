@@ -48,28 +48,28 @@ namespace APIUpdater.Framework.Configuration
             // Nested "@file" lines are resolved through the resolver, but only their defines are
             // collected; their references and sources are ignored.
             var responses = ParseNamedArguments(fileContent, responseFileRegex, "response_file");
-            var ufdDefines = new string[0].AsEnumerable();
+            var defines = new string[0].AsEnumerable();
             foreach (var file in responses)
             {
                 var responseFileContent = responseFileResolver(file);
-                ufdDefines = ufdDefines.Concat(ParseDefines(responseFileContent));
+                defines = defines.Concat(ParseDefines(responseFileContent));
             }
 
             // Defines from nested response files come before the ones written in this file.
-            ufdDefines = ufdDefines.Concat(ParseDefines(fileContent));
-            var ufdRef = ParseNamedArguments(fileContent, referencesRegex, "reference");
+            defines = defines.Concat(ParseDefines(fileContent));
+            var references = ParseNamedArguments(fileContent, referencesRegex, "reference");
             // Any line of at least two characters not starting with a dash, or starting with a
             // quote, counts as a source file, so blank results are dropped after trimming.
-            var ufdSource = sourceFilesRegex.Matches(fileContent).Cast<Match>().Select(m => m.Groups["sourceFile"].Value.Trim()).Where(sf => !string.IsNullOrWhiteSpace(sf));
+            var sourceFiles = sourceFilesRegex.Matches(fileContent).Cast<Match>().Select(m => m.Groups["sourceFile"].Value.Trim()).Where(sf => !string.IsNullOrWhiteSpace(sf));
 
-            var ufd = new CompilerResponseFile
+            var responseFile = new CompilerResponseFile
             {
-                Defines = ufdDefines,
-                References = ufdRef,
-                SourceFiles = ufdSource
+                Defines = defines,
+                References = references,
+                SourceFiles = sourceFiles
             };
 
-            return ufd;
+            return responseFile;
         }
 
         private static IEnumerable<string> ParseDefines(string innerData)
@@ -83,7 +83,7 @@ namespace APIUpdater.Framework.Configuration
         /// </summary>
         private static IEnumerable<string> ParseNamedArguments(string data, Regex regex, string groupname)
         {
-            var definesList = new List<string>();
+            var arguments = new List<string>();
             using (TextReader reader = new StringReader(data))
             {
                 string line;
@@ -94,10 +94,10 @@ namespace APIUpdater.Framework.Configuration
                         continue;
                     // Captures are trimmed but not de-duplicated, so a symbol given twice appears
                     // twice.
-                    definesList.AddRange(matches.Cast<Match>().SelectMany(m => m.Groups[groupname].Captures.Cast<Capture>().Select(c => c.Value.Trim())));
+                    arguments.AddRange(matches.Cast<Match>().SelectMany(m => m.Groups[groupname].Captures.Cast<Capture>().Select(c => c.Value.Trim())));
                 }
             }
-            return definesList;
+            return arguments;
         }
     }
 }

@@ -200,26 +200,26 @@ namespace APIUpdater.Framework.Configuration
 		/// Called once per declaring type, producing 17 getter rules each; with the two calls above
 		/// that is 34 rules, one for every pair of type and shortcut property.
 		/// </summary>
-		private static IEnumerable<IUpdateStepConfig> PropertyReplacementConfigFor (string declarintTypeName)
+		private static IEnumerable<IUpdateStepConfig> PropertyReplacementConfigFor (string declaringTypeName)
 		{
 			return new [] {
-				QuickAccessorConfigFor (declarintTypeName, 	"Collider", 	"collider"),
-				QuickAccessorConfigFor (declarintTypeName, "Collider2D", 	"collider2D"),
-				QuickAccessorConfigFor (declarintTypeName, "ConstantForce", "constantForce"),
-				QuickAccessorConfigFor (declarintTypeName, "Camera", 		"camera"),
-				QuickAccessorConfigFor (declarintTypeName, "Animation", 	"animation"),
-				QuickAccessorConfigFor (declarintTypeName, "Renderer", 		"renderer"),
-				QuickAccessorConfigFor (declarintTypeName, "Light", 		"light"),
-				QuickAccessorConfigFor (declarintTypeName, "AudioSource", 	"audio"),
-				QuickAccessorConfigFor (declarintTypeName, "GUIText",		"guiText"),
-				QuickAccessorConfigFor (declarintTypeName, "ParticleSystem","particleSystem"),
-				QuickAccessorConfigFor (declarintTypeName, "ParticleEmitter","particleEmitter"),
-				QuickAccessorConfigFor (declarintTypeName, "NetworkView",	"networkView"),
-				QuickAccessorConfigFor (declarintTypeName, "GUITexture",	"guiTexture"),
-				QuickAccessorConfigFor (declarintTypeName, "Rigidbody",		"rigidbody"),
-				QuickAccessorConfigFor (declarintTypeName, "Rigidbody2D",	"rigidbody2D"),
-				QuickAccessorConfigFor (declarintTypeName, "HingeJoint",	"hingeJoint"),
-				QuickAccessorConfigFor (declarintTypeName, "GUIElement",	"guiElement"),
+				QuickAccessorConfigFor (declaringTypeName, 	"Collider", 	"collider"),
+				QuickAccessorConfigFor (declaringTypeName, "Collider2D", 	"collider2D"),
+				QuickAccessorConfigFor (declaringTypeName, "ConstantForce", "constantForce"),
+				QuickAccessorConfigFor (declaringTypeName, "Camera", 		"camera"),
+				QuickAccessorConfigFor (declaringTypeName, "Animation", 	"animation"),
+				QuickAccessorConfigFor (declaringTypeName, "Renderer", 		"renderer"),
+				QuickAccessorConfigFor (declaringTypeName, "Light", 		"light"),
+				QuickAccessorConfigFor (declaringTypeName, "AudioSource", 	"audio"),
+				QuickAccessorConfigFor (declaringTypeName, "GUIText",		"guiText"),
+				QuickAccessorConfigFor (declaringTypeName, "ParticleSystem","particleSystem"),
+				QuickAccessorConfigFor (declaringTypeName, "ParticleEmitter","particleEmitter"),
+				QuickAccessorConfigFor (declaringTypeName, "NetworkView",	"networkView"),
+				QuickAccessorConfigFor (declaringTypeName, "GUITexture",	"guiTexture"),
+				QuickAccessorConfigFor (declaringTypeName, "Rigidbody",		"rigidbody"),
+				QuickAccessorConfigFor (declaringTypeName, "Rigidbody2D",	"rigidbody2D"),
+				QuickAccessorConfigFor (declaringTypeName, "HingeJoint",	"hingeJoint"),
+				QuickAccessorConfigFor (declaringTypeName, "GUIElement",	"guiElement"),
 			};
 		}
 
@@ -227,13 +227,13 @@ namespace APIUpdater.Framework.Configuration
 		/// The second argument is the component type name and the third is the property name;
 		/// swapping them silently builds a pattern that matches nothing.
 		/// </summary>
-		private static PropertyGetReplacementConfig QuickAccessorConfigFor (string declarintTypeName, string propertyType,
+		private static PropertyGetReplacementConfig QuickAccessorConfigFor (string declaringTypeName, string propertyType,
 		                                                             string propertyName)
 		{
 			// For "UnityEngine.Component" and "rigidbody" the pattern is "*
 			// UnityEngine.Component::rigidbody", paired with the type name "Rigidbody"; the
 			// leading "*" leaves the return type unconstrained.
-			return new PropertyGetReplacementConfig ("* " + declarintTypeName + "::" + propertyName, propertyType );
+			return new PropertyGetReplacementConfig ("* " + declaringTypeName + "::" + propertyName, propertyType );
 		}
 	}
 }

@@ -126,11 +126,11 @@ namespace APIUpdater.Framework.Configuration
 			if (!MatchParameters(this, other))
 				return false;
 
-            return ElemtTypeMatches(other) && DeclaringType.Matches(other.DeclaringType) && 
+            return ElementTypeMatches(other) && DeclaringType.Matches(other.DeclaringType) && 
                 ((string.Equals(MemberName, other.MemberName)) || this.IsWildcard(ReferenceSubcomponent.MemberName) || other.IsWildcard(ReferenceSubcomponent.MemberName));
 		}
 
-        private bool ElemtTypeMatches(MemberReferenceSpec other)
+        private bool ElementTypeMatches(MemberReferenceSpec other)
         {
             if (ReferenceEquals(ElementType, other.ElementType)) return true;
             if (ElementType == null || other.ElementType == null) return false;
@@ -141,11 +141,11 @@ namespace APIUpdater.Framework.Configuration
             // T at index 0 on one side matches U at index 0 on the other.
             if(IsMethod && HasGenericArguments && other.IsMethod && other.HasGenericArguments)
             {
-                var lindec = GenericArguments.IndexOf(ElementType.EntityName);
-                var rindex = other.GenericArguments.IndexOf(other.ElementType.EntityName);
+                var leftIndex = GenericArguments.IndexOf(ElementType.EntityName);
+                var rightIndex = other.GenericArguments.IndexOf(other.ElementType.EntityName);
                 // If either side names a generic parameter, both must be the same parameter index;
                 // -1 against 0 fails.
-                if(lindec != -1 || rindex != -1) return lindec == rindex;
+                if(leftIndex != -1 || rightIndex != -1) return leftIndex == rightIndex;
             }
 
 
@@ -163,12 +163,12 @@ namespace APIUpdater.Framework.Configuration
 			var rightTypeOk = rightParameterTypes.MoveNext();
 			var leftTypeOk = leftParameterTypes.MoveNext();
 
-			while (leftTypeOk && rightTypeOk != false)
+			while (leftTypeOk && rightTypeOk)
 			{
 				// When names differ, a match by generic parameter position or by parsed type
 				// comparison is tried.
 				if (!IsWildcard(leftParameterTypes.Current) && !IsWildcard(rightParameterTypes.Current) && leftParameterTypes.Current != rightParameterTypes.Current)
-                    if(!MatchGenericType(lhs, leftParameterTypes.Current, rhs, rightParameterTypes.Current) && !MachesTypes(leftParameterTypes.Current, rightParameterTypes.Current)) 
+                    if(!MatchGenericType(lhs, leftParameterTypes.Current, rhs, rightParameterTypes.Current) && !MatchesTypes(leftParameterTypes.Current, rightParameterTypes.Current)) 
                         return false;
 
 				rightTypeOk = rightParameterTypes.MoveNext();
@@ -179,20 +179,20 @@ namespace APIUpdater.Framework.Configuration
 			return rightTypeOk == leftTypeOk;
 		}
 
-        private bool MachesTypes(string left, string right)
+        private bool MatchesTypes(string left, string right)
         {
             return ReferenceParser.ParseType(left).Matches(ReferenceParser.ParseType(right));
         }
 
-        private bool MatchGenericType(MemberReferenceSpec lhs, string current, MemberReferenceSpec rhs, string s)
+        private bool MatchGenericType(MemberReferenceSpec lhs, string left, MemberReferenceSpec rhs, string right)
         {
             if (!lhs.IsMethod || !rhs.IsMethod) return false;
             if (!lhs.HasGenericArguments || !rhs.HasGenericArguments) return false;
 
             // Both names must be generic parameters at the same index; names absent from the
             // generic arguments are left to the type comparison.
-            var leftIndex = lhs.GenericArguments.IndexOf(current);
-            return leftIndex != -1 && leftIndex == rhs.GenericArguments.IndexOf(s);
+            var leftIndex = lhs.GenericArguments.IndexOf(left);
+            return leftIndex != -1 && leftIndex == rhs.GenericArguments.IndexOf(right);
         }
 
 		protected bool Equals(MemberReferenceSpec other)

@@ -31,8 +31,7 @@ namespace APIUpdater.Framework.Configuration
 		private MoveToNamespaceConfig SearchConfigInAllTypeNameParts (string typeName, IList<MoveToNamespaceConfig> configs)
 		{
 			MoveToNamespaceConfig config = null;
-			var partialNames = typeName;
-			int partialNamesLength = partialNames.Length;
+			int partialNamesLength = typeName.Length;
 			nameParts = typeName.Split ('.');
 
 			// Searches from the innermost name outward, so the most nested match wins.
@@ -42,7 +41,7 @@ namespace APIUpdater.Framework.Configuration
 				partialNamesLength -= (nameParts [i].Length + 1);
 				// The part at index 0 matches on name alone; other parts need the config's
 				// namespace to equal the leading prefix.
-				config = configs.FirstOrDefault (u => (u.Source.EntityName == nameParts [i]) && (i== 0 || (u.Source.Namespace ?? string.Empty) == partialNames.Substring(0, partialNamesLength)));
+				config = configs.FirstOrDefault (u => (u.Source.EntityName == nameParts [i]) && (i== 0 || (u.Source.Namespace ?? string.Empty) == typeName.Substring(0, partialNamesLength)));
 				// Set before the loop test, so when nothing matches it ends at 0 and Config is
 				// null.
 				matchedPartNameIndex = i;

@@ -302,7 +302,7 @@ namespace APIUpdater.Framework.Configuration
 				// The search walks base types until one declares a matching method, property or
 				// field.
 				declaringTypeRef = type.BaseType;
-			};
+			}
 			return null;
 		}
 

@@ -79,8 +79,8 @@ namespace APIUpdater.Framework.Configuration
 		public static MemberReferenceSpec ParseMember(string fullName)
 		{
 			var assemblyName = string.Empty;
-			var declaringTypeName = string.Empty;
-		    var hasParameters = SplitMemberParts(fullName, ref assemblyName, ref declaringTypeName, out var parameterTypes, out var memberQualifiedName);
+			var elementTypeName = string.Empty;
+		    var hasParameters = SplitMemberParts(fullName, ref assemblyName, ref elementTypeName, out var parameterTypes, out var memberQualifiedName);
 
 			// Every dot-separated part before the type name is captured as a namespace part. The
 			// member name is everything after "::" up to "(".
@@ -88,7 +88,7 @@ namespace APIUpdater.Framework.Configuration
 			var nameMatch = nameRegex.Match(SafeValueFor(memberMatch, "membername"));
 
 			var declaringType = TypeReferenceSpecFrom(assemblyName, memberMatch);
-			var elementType = TypeReferenceSpec.TypeOrWildcard(declaringTypeName);
+			var elementType = TypeReferenceSpec.TypeOrWildcard(elementTypeName);
 			
 			var ret = new MemberReferenceSpec(declaringType,
 				SafeValueFor(nameMatch, "name"),

@@ -28,7 +28,7 @@ namespace APIUpdater.Framework.Core
         {
             // Files are decoded as UTF-8, as Write encodes them, but a BOM at the start of the file
             // still overrides that choice.
-            using (var sr = new StreamReader(file, System.Text.Encoding.UTF8))
+            using (var sr = new StreamReader(file, Encoding.UTF8))
             {
                 var content = sr.ReadToEnd();
                 return new SourceFile()

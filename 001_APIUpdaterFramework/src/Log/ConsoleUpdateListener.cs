@@ -49,7 +49,7 @@ namespace APIUpdater.Framework.Log
             else
             {
                 var lengths = messages[key];
-                if (!messages[key].Contains(message.Length))
+                if (!lengths.Contains(message.Length))
                 {
                     lengths.Add(message.Length);
                     return false;

@@ -27,7 +27,7 @@ namespace APIUpdater.Framework.Util {
 		/// e.g. "NS.List&lt;T&gt;".
 		/// </summary>
 		public static string HumanReadable (this TypeDefinition type) {
-			var typeNamespace = type.DeclaringType == null ? NameSpacePrefixcFor (type) : HumanReadable (type.DeclaringType) + "/";
+			var typeNamespace = type.DeclaringType == null ? NamespacePrefixFor (type) : HumanReadable (type.DeclaringType) + "/";
 			var result = typeNamespace + type.Name;
 			if (type.HasGenericParameters)
 				result = StringExtensions.RemoveRankInformation (result) + "<" + string.Join (",", type.GenericParameters) + ">";
@@ -364,7 +364,7 @@ namespace APIUpdater.Framework.Util {
 			return t.DeclaringType != null ? t.DeclaringType.NamespaceProviderFor () : t;
 		}
 
-		static string NameSpacePrefixcFor (TypeDefinition type) {
+		static string NamespacePrefixFor (TypeDefinition type) {
 			return !string.IsNullOrWhiteSpace (type.Namespace) ? type.Namespace + "." : string.Empty;
 		}
 	}

@@ -32,7 +32,7 @@ namespace APIUpdater.Framework.Configuration.Validator
 			if (object.ReferenceEquals(x, y))
 				return true;
 
-			if ((object)y == null || (object)x == null)
+			if (y == null || x == null)
 				return false;
 
 			if (x.Name != y.Name)

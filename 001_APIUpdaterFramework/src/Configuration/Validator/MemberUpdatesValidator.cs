@@ -105,7 +105,7 @@ namespace APIUpdater.Framework.Configuration.Validator
 				if (memberAsField != null && memberAsField.IsPublic && !targetAsField.IsPublic)
 					invalidEntries.Add(
 						string.Format("Target of update (field {0}) is less accessible than original ({1}).",
-						              FullTargetMemberNameFor(config), ((MemberReference)memberAsField).FullName.Replace("::", ".")));
+						              FullTargetMemberNameFor(config), memberAsField.FullName.Replace("::", ".")));
 			}
 			else
 			{
@@ -228,7 +228,7 @@ namespace APIUpdater.Framework.Configuration.Validator
 			return true;
 		}
 
-		private bool ParamtersMatches(MethodDefinition tbc, MemberReferenceReplacementConfig member)
+		private bool ParametersMatch(MethodDefinition tbc, MemberReferenceReplacementConfig member)
 		{
 			// verify overload for methods.
 			if (!member.Target.IsMethod)
@@ -271,7 +271,7 @@ namespace APIUpdater.Framework.Configuration.Validator
 			// SingleOrDefault returns null when nothing matches and throws when more than one
 			// member qualifies.
 			return target.AllMembers().OfType<MethodDefinition>().SingleOrDefault(
-					m => m.Name == memberName && ParamtersMatches(m, config));
+					m => m.Name == memberName && ParametersMatch(m, config));
 		}
 
 		private T ResolveSourceMember<T>(MemberReferenceReplacementConfig mrr) where T : IMemberDefinition

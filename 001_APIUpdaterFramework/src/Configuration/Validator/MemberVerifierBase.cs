@@ -39,15 +39,14 @@ namespace APIUpdater.Framework.Configuration.Validator
 
 		public void Verify(TypeDefinition source, TypeDefinition target, IConfigurationProvider config)
 		{
-			// typeMembers come from source and sourceMembers from target. Except yields the source
-			// members with no equal target member, and also collapses duplicates under the
-			// comparer.
-			var typeMembers = RelevantMembersFor(source);
-			var sourceMembers = RelevantMembersFor(target);
+			// Except yields the source members with no equal target member, and also collapses
+			// duplicates under the comparer.
+			var sourceMembers = RelevantMembersFor(source);
+			var targetMembers = RelevantMembersFor(target);
 			var targetMemberComparer = this.ComparerFor(this.CheckForUpdatedTypeAndQualifyName);
 
 			// Members of the source without a matching member in the target
-			foreach (T memberWithIssues in typeMembers.Except(sourceMembers, targetMemberComparer))
+			foreach (T memberWithIssues in sourceMembers.Except(targetMembers, targetMemberComparer))
 			{
 				// Verify whitelist here.
 				if (_context.WhiteList.ShouldIgnore(this.ReferenceSpecFor(memberWithIssues)))
@@ -56,7 +55,7 @@ namespace APIUpdater.Framework.Configuration.Validator
 					System.Console.WriteLine("[whitelist] Skiping member verification:  {0}'", memberWithIssues);
 					continue;
 				}
-				VerifyMember(target, config, sourceMembers, memberWithIssues, targetMemberComparer);
+				VerifyMember(target, config, targetMembers, memberWithIssues, targetMemberComparer);
 			}
 		}
 

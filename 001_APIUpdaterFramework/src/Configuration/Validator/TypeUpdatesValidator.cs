@@ -120,17 +120,17 @@ namespace APIUpdater.Framework.Configuration.Validator
 		}
 
         private void VerifyTypeMembers(TypeDefinition source, TypeDefinition target,
-			TypeReferenceUpdateConfig mrr)
+			TypeReferenceUpdateConfig trr)
 		{
 			// A new verifier is created for each kind so that the Missing and Mismatching lists
 			// are not shared between types.
-			VerifyMembers(source, target, mrr, new FieldVerifier(_context));
-            VerifyMembers(source, target, mrr, new PropertyVerifier(_context));
-            VerifyMembers(source, target, mrr, new MethodVerifier(_context));
+			VerifyMembers(source, target, trr, new FieldVerifier(_context));
+            VerifyMembers(source, target, trr, new PropertyVerifier(_context));
+            VerifyMembers(source, target, trr, new MethodVerifier(_context));
         }
 
         private void VerifyMembers<T>(TypeDefinition source, TypeDefinition target,
-			TypeReferenceUpdateConfig mrr, MemberVerifierBase<T> v) where T : class, IMemberDefinition
+			TypeReferenceUpdateConfig trr, MemberVerifierBase<T> v) where T : class, IMemberDefinition
 		{
 			v.Verify(source, target, _config);
 			if (v.Missing.Any())
@@ -139,7 +139,7 @@ namespace APIUpdater.Framework.Configuration.Validator
 				// trailing newline.
 				var missingIssues = string.Join("\n",
 					v.Missing.Select(curr => string.Format("{0} | Configuration = {1}",
-						v.MissingDescriptionFor(target, curr, _context.TypeFor(v.ElementTypeOf(curr))), mrr)));
+						v.MissingDescriptionFor(target, curr, _context.TypeFor(v.ElementTypeOf(curr))), trr)));
 				_invalidEntries.Add(missingIssues + "\n");
 			}
 			if (v.Mismatching.Any())
@@ -147,7 +147,7 @@ namespace APIUpdater.Framework.Configuration.Validator
 				var mismatchIssues = string.Join("\n",
 					v.Mismatching.Select(
 						curr => string.Format("{0} | Configuration = {1}", v.MismatchDescriptionFor(curr.Item1, curr.Item2),
-							mrr)));
+							trr)));
 				_invalidEntries.Add(mismatchIssues + "\n");
 			}
 		}

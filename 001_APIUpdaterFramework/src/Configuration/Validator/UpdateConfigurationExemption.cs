@@ -19,10 +19,10 @@ namespace APIUpdater.Framework.Configuration.Validator
         /// <summary>
         /// Initializes and configures a new instance of <see cref="UpdateConfigurationExemption"/>.
         /// </summary>
-        /// <param name="exemnptions">Exemptions.</param>
-        public UpdateConfigurationExemption(IList<IEntityReference> exemnptions)
+        /// <param name="exemptions">Exemptions.</param>
+        public UpdateConfigurationExemption(IList<IEntityReference> exemptions)
         {
-            _exemptions = exemnptions;
+            _exemptions = exemptions;
         }
 
         /// <summary>

@@ -34,20 +34,20 @@ namespace APIUpdater.Framework.Core.Replacements
 			sortRequired = true;
 		}
 
-		public int Map(SourcePosition tbm, bool inclusive)
+		public int Map(SourcePosition position, bool inclusive)
 		{
 			SortRelocationsAsNeeded();
-			var offset = doc.GetOffset(tbm.Line, tbm.Column);
+			var offset = doc.GetOffset(position.Line, position.Column);
 			var retval = offset;
-			// The name is inverted: this returns true when the entry does not apply. When
-			// inclusive, an offset equal to startOffset is shifted as well.
-			var isInside = (Func<RelocationInfo, bool>)((ri) => offset < ri.startOffset || offset > ri.endOffset);
+			// True when the entry does not apply. When inclusive, an offset equal to startOffset is
+			// shifted as well.
+			Func<RelocationInfo, bool> isOutside = (ri) => offset < ri.startOffset || offset > ri.endOffset;
 			if (!inclusive)
-				isInside = (ri) => offset <= ri.startOffset || offset > ri.endOffset;
+				isOutside = (ri) => offset <= ri.startOffset || offset > ri.endOffset;
 
 			foreach (var ri in relocation)
 			{
-				if (isInside(ri))
+				if (isOutside(ri))
 					continue;
 				retval += ri.displacement;
 			}
