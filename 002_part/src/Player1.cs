@@ -104,7 +104,6 @@ public class Player1 : MonoBehaviour {
             movingSpeed = 8;
         }
 
-        bool temp = grounded;
         if (Input.GetKey(KeyCode.A)) {
             rigidbody2d.AddForce(movingSpeed * Vector2.left, ForceMode2D.Force);
             animator.SetBool("PlayRunning", true);

@@ -100,7 +100,6 @@ public class Player2 : MonoBehaviour {
             movingSpeed = 8;
         }
 
-        bool temp = grounded;
         if (Input.GetKey(KeyCode.LeftArrow)) {
             rigidbody2d.AddForce(movingSpeed * Vector2.left, ForceMode2D.Force);
             animator.SetBool("PlayRunning", true);

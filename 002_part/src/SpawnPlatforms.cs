@@ -14,11 +14,10 @@ public class spawnPlatforms : MonoBehaviour
     Vector2[] pointsAlongCurve = new Vector2[100];
 
     /// <summary>
-    /// Each read rebuilds the cached array from the curve points, so gizmo drawing always sees the
-    /// current values.
+    /// Each read builds the array from the curve points, so gizmo drawing always sees the current
+    /// values.
     /// </summary>
-    Vector3[] debugPoints => _debugPoints = System.Array.ConvertAll(pointsAlongCurve, p => (Vector3)p);
-    Vector3[] _debugPoints;
+    Vector3[] debugPoints => System.Array.ConvertAll(pointsAlongCurve, p => (Vector3)p);
 
     // Start is called before the first frame update
     void Start()
@@ -36,7 +35,7 @@ public class spawnPlatforms : MonoBehaviour
         GameObject tempLowest = lowestAnocr;
         GameObject tempHighest = HighestAncor;
 
-        for (int i = 0; i < 100; i++) {
+        for (int i = 0; i < pointsAlongCurve.Length; i++) {
             // t advances by 0.5001 per pass and time is set to t + 0.5, so this branch runs on
             // every iteration.
             if (t > time) {
